@@ -80,8 +80,9 @@ namespace KRlParrlBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Each call creates a new channel and replaces the reference to the previous one,
-            // which is not closed here.
+            // Each call creates a new channel; the previous one is aborted so its session is released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKRlParrlWCF>(valueA, valueB).Channel;
 
         }
@@ -130,19 +131,9 @@ namespace KRlParrlBD
 
             catch (System.TimeoutException ex)
             {
-                // A timeout takes the same reconnect-and-retry path as a lost connection for
-                // updates, so the delta may be sent twice if the first attempt reached the server.
-                InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (data == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return data;
-                }
+                // A timeout is not retried: the first attempt may have reached the server, and
+                // sending the delta again would apply it twice.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
 
             catch (Exception ex)
@@ -337,12 +328,11 @@ namespace KRlParrlBD
 
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // A lost connection or a timeout does not throw here. The method returns 0 with
-                // output data 0 and the exception message in p_txtError, and callers must read
-                // p_txtError to spot this case.
+                // A lost connection or a timeout does not throw here. The method returns 1, the
+                // failed-login result, with output data 0 and the exception message in p_txtError.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
 
             }
 
@@ -350,7 +340,7 @@ namespace KRlParrlBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
 
             catch (Exception ex)
@@ -696,19 +686,8 @@ namespace KRlParrlBD
 
             catch (System.TimeoutException ex)
             {
-                // A timeout on SQL execution also triggers a new login and a single resend, so a
-                // statement that already finished on the server may run twice.
-                InicializaServer();
-                
-                object[] xArray;
-                xArray = (object[])pDataIN;
-                object[] xDataOut;
-
-                int iReg = com.EjecutarSQL(xArray, out xDataOut, out pStError);
-
-                pDataOUT = xDataOut;
-
-                return iReg;
+                // A timeout is not retried, as the statement may already have run on the server.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
 
             catch (Exception ex)

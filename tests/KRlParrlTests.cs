@@ -122,12 +122,25 @@ namespace KRlParrlBD.Tests
         public void LostSession_IsReconnectedAndLoggedInAgain()
         {
             var client = LogIn("reconnecting");
+            var writer = LogIn("writer");
             server.Stop();
             server.Start();
 
             int recsOut;
             Assert.Equal("", Read(client, "Nothing", -1, out recsOut));
             server.WaitForLine("ProgramLogin user=-", "[\"reconnecting\",\"secret\"]");
+
+            // Under Mono the lost session shows as a timeout, after which a write may already have
+            // reached the server: it is reported, not sent again.
+            object dataOut;
+            string error;
+            var timedOut = Assert.Throws<COMException>(() => Write(writer, "Once", "1;Ana\n"));
+            Assert.StartsWith(typeof(TimeoutException).FullName, timedOut.Message);
+            writer = LogIn("writer");
+            server.Stop();
+            server.Start();
+            timedOut = Assert.Throws<COMException>(() => writer.EjecutarSQL(new object[] { "DELETE" }, out dataOut, out error));
+            Assert.StartsWith(typeof(TimeoutException).FullName, timedOut.Message);
         }
 
         [Fact]
@@ -177,7 +190,7 @@ namespace KRlParrlBD.Tests
             server.Stop();
             try
             {
-                Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
+                Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
                 Assert.NotEmpty(error);
             }
             finally
