@@ -123,6 +123,7 @@ namespace KRlParrlBD.Tests
         {
             var client = LogIn("reconnecting");
             var writer = LogIn("writer");
+            var statement = LogIn("statement");
             server.Stop();
             server.Start();
 
@@ -136,10 +137,7 @@ namespace KRlParrlBD.Tests
             string error;
             var timedOut = Assert.Throws<COMException>(() => Write(writer, "Once", "1;Ana\n"));
             Assert.StartsWith(typeof(TimeoutException).FullName, timedOut.Message);
-            writer = LogIn("writer");
-            server.Stop();
-            server.Start();
-            timedOut = Assert.Throws<COMException>(() => writer.EjecutarSQL(new object[] { "DELETE" }, out dataOut, out error));
+            timedOut = Assert.Throws<COMException>(() => statement.EjecutarSQL(new object[] { "DELETE" }, out dataOut, out error));
             Assert.StartsWith(typeof(TimeoutException).FullName, timedOut.Message);
         }
 
