@@ -750,7 +750,7 @@ namespace KRlParrlBD
                 }
                 else
                 {
-                    ((ICommunicationObject)(IClientChannel)com).Close();
+                    ((IClientChannel)com).Close();
                 }
         }
     }
