@@ -309,12 +309,10 @@ namespace KRlParrlBD
             {
 
                 g_data_in = p_data_in;
-                object[] xArray;
+                object[] xData;
                 // The cast is inside the try block, so input that is not an array is raised
                 // through the general handler as a COMException.
-                xArray = (object[])p_data_in;
-                object[] xData;
-                int intValor = com.ProgramLogin(xArray, out xData, out p_txtError);
+                int intValor = com.ProgramLogin((object[])p_data_in, out xData, out p_txtError);
                 p_data_out = xData;
                 return intValor;
 
@@ -494,10 +492,7 @@ namespace KRlParrlBD
         {
             try
             {
-                DateTime date = com.BuscarFechaServidor();
-
-                return date;
-                
+                return com.BuscarFechaServidor();
 
             }
             catch (System.ServiceModel.FaultException ex)
@@ -555,10 +550,8 @@ namespace KRlParrlBD
         {
             try
             {
-                object[] xArray;
-                xArray = (object[])pArrPrograma;
                 object[] xDataOut;
-                com.BuscarPathProgramaArreglo(xArray, pStParams, pStTipUsua, pStCodUsua, out xDataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out xDataOut);
                 pDataOUT = xDataOut;
 
             }
@@ -587,12 +580,7 @@ namespace KRlParrlBD
         {
             try
             {
-                object[] xArray;
-                xArray = (object[])pDataIN;
-
-                int iReg = com.GenerarRMT(xArray);
-
-                return iReg;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -619,10 +607,7 @@ namespace KRlParrlBD
         {
             try
             {
-                object[] xArray;
-                xArray = (object[])pDataIN;
-
-                com.AsignaEmpresa(xArray);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
             catch (System.ServiceModel.FaultException ex)
@@ -650,11 +635,9 @@ namespace KRlParrlBD
         {
             try
             {
-                object[] xArray;
-                xArray = (object[])pDataIN;
                 object[] xDataOut;
 
-                int iReg = com.EjecutarSQL(xArray, out xDataOut, out pStError);
+                int iReg = com.EjecutarSQL((object[])pDataIN, out xDataOut, out pStError);
 
                 pDataOUT = xDataOut;
 
@@ -668,16 +651,13 @@ namespace KRlParrlBD
 
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // The same input is cast again inside this block, because variables declared in
-                // the try block are not in scope here. A second failure after the reconnect is not
-                // caught and passes to the caller unwrapped.
+                // A second failure after the reconnect is not caught and passes to the caller
+                // unwrapped.
                 InicializaServer();
 
-                object[] xArray;
-                xArray = (object[])pDataIN;
                 object[] xDataOut;
 
-                int iReg = com.EjecutarSQL(xArray, out xDataOut, out pStError);
+                int iReg = com.EjecutarSQL((object[])pDataIN, out xDataOut, out pStError);
 
                 pDataOUT = xDataOut;
 
@@ -700,11 +680,9 @@ namespace KRlParrlBD
         {
             try
             {
-                object[] xArray;
-                xArray = (object[])pDataIn;
                 object[] xDataOut;
 
-                int iReg = com.Localiza(xArray, out xDataOut, out pStError);
+                int iReg = com.Localiza((object[])pDataIn, out xDataOut, out pStError);
 
                 pDataOut = xDataOut;
 
